@@ -591,7 +591,7 @@ namespace LORMELIN.PluginDog
         public static Sense4Dog[] GetLORMELINDogs()
         {
             var dogs = new List<Sense4Dog>();
-            foreach (var dog in Sense4DogHelper.Dogs())
+            foreach (var dog in Sense4Dog32.Dogs())
             {
                 dog.Open();
                 var id = GenerateDeviceID(dog);

@@ -38,7 +38,7 @@ namespace LORMELIN.PluginDog
         /// <returns>获取失败返回null</returns>
         public static DogReader FirstOrDefaultDog()
         {
-            var dog = Sense4DogHelper.Dogs().FirstOrDefault();
+            var dog = Sense4Dog32.Dogs().FirstOrDefault();
             if (dog != null) { return new DogReader(dog); }
             return null;
         }

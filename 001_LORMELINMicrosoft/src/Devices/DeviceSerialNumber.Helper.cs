@@ -35,7 +35,7 @@ namespace LORMELIN.Microsoft.Devices
         /// <returns>返回是否创建成功</returns>
         public static bool TryCreateDeviceSerialNumber(string key, out string deviceSerialNumberString)
         {
-            if (TryCreateDeviceSerialNumber(key, out var deviceSerialNumber))
+            if (TryCreateDeviceSerialNumber(key, out DeviceSerialNumber deviceSerialNumber))
             {
                 deviceSerialNumberString = deviceSerialNumber.ToSerialNumberString40();
                 return true;
@@ -51,7 +51,7 @@ namespace LORMELIN.Microsoft.Devices
         /// <returns>返回设备序列号,创建失败时返回null</returns>
         public static string CreateDeviceSerialNumber(string key)
         {
-            TryCreateDeviceSerialNumber(key, out var deviceSerialNumberString);
+            TryCreateDeviceSerialNumber(key, out string deviceSerialNumberString);
             return deviceSerialNumberString;
         }
 
