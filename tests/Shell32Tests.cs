@@ -10,7 +10,7 @@ namespace LORMELIN.Tests
         [Fact]
         public void SHChangeNotifyReachesTheShell()
         {
-            Shell32.SHChangeNotify(EHChangeNotifyEventID.SHCNE_ASSOCCHANGED, EHChangeNotifyFlags.SHCNF_IDLIST, IntPtr.Zero, IntPtr.Zero);
+            Assert.Null(Record.Exception(() => Shell32.SHChangeNotify(EHChangeNotifyEventID.SHCNE_ASSOCCHANGED, EHChangeNotifyFlags.SHCNF_IDLIST, IntPtr.Zero, IntPtr.Zero)));
         }
     }
 }
