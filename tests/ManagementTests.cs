@@ -36,6 +36,30 @@ namespace LORMELIN.Tests
         }
 
         [Fact]
+        public void DisksWithoutSerialNumberOrMediaTypeAreListed()
+        {
+            var root = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            foreach (var (name, serialNumber, removable) in new[] { ("sda", (string)null, (string)null), ("sdb", "S2", "0") })
+            {
+                Directory.CreateDirectory(Path.Combine(root, name, "device"));
+                if (serialNumber != null) { File.WriteAllText(Path.Combine(root, name, "device", "serial"), serialNumber); }
+                if (removable != null) { File.WriteAllText(Path.Combine(root, name, "removable"), removable); }
+            }
+            Environment.SetEnvironmentVariable("STUB_SYS_BLOCK", root);
+            try
+            {
+                Assert.Equal(new[] { "", "S2" }, ManagementObjectSearcherHelper.GetDiskDriveSerialNumbers());
+                Assert.Equal(new[] { "S2" }, ManagementObjectSearcherHelper.GetDiskDriveSerialNumbers(EMediaType.FixedHardDiskMedia));
+                Assert.Equal("S2", ManagementObjectSearcherHelper.GetDiskDriveSerialNumber(1));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("STUB_SYS_BLOCK", null);
+                Directory.Delete(root, true);
+            }
+        }
+
+        [Fact]
         public void WriteLinePrintsEveryProperty()
         {
             var output = new StringWriter();

@@ -1,4 +1,5 @@
 // 替身: 非Windows系统上代替 WMI 的数据来源, 查询时从本机 /proc 与 /sys 读取, 不含固定值。
+// 环境变量 STUB_SYS_BLOCK 可把块设备目录 /sys/block 指向别的目录。
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -79,14 +80,15 @@ namespace System.Management
 
         private static List<(string serialNumber, string mediaType)> Disks()
         {
-            return Directory.GetDirectories("/sys/block")
+            return Directory.GetDirectories(Environment.GetEnvironmentVariable("STUB_SYS_BLOCK") ?? "/sys/block")
                 .Where(dir => Directory.Exists(Path.Combine(dir, "device")))
                 .OrderBy(dir => dir, StringComparer.Ordinal)
                 .Select(dir =>
                 {
                     var serialFile = new[] { "device/serial", "serial", "device/wwid" }.Select(name => Path.Combine(dir, name)).FirstOrDefault(File.Exists);
-                    var serialNumber = serialFile == null ? "" : File.ReadAllText(serialFile).Trim();
-                    var mediaType = File.ReadAllText(Path.Combine(dir, "removable")).Trim() == "1" ? "Removable Media"
+                    var serialNumber = serialFile == null ? null : File.ReadAllText(serialFile).Trim();
+                    var removableFile = Path.Combine(dir, "removable");
+                    var mediaType = !File.Exists(removableFile) ? null : File.ReadAllText(removableFile).Trim() == "1" ? "Removable Media"
                         : ReadLink(dir).Contains("/usb") ? "External hard disk media" : "Fixed hard disk media";
                     return (serialNumber, mediaType);
                 }).ToList();

@@ -20,10 +20,10 @@ namespace LORMELIN.Microsoft.XSystem.Management
             switch (mediaType)
             {
                 case EMediaType.All: return (mo) => true;
-                case EMediaType.Unknow: return (mo) => mo["MediaType"].ToString().IndexOf("Unknow", StringComparison.OrdinalIgnoreCase) >= 0;
-                case EMediaType.FixedHardDiskMedia: return (mo) => mo["MediaType"].ToString().IndexOf("Fixed", StringComparison.OrdinalIgnoreCase) >= 0;
-                case EMediaType.ExternalHardDiskMedia: return (mo) => mo["MediaType"].ToString().IndexOf("External", StringComparison.OrdinalIgnoreCase) >= 0;
-                case EMediaType.RemovableMedia: return (mo) => mo["MediaType"].ToString().IndexOf("Removable", StringComparison.OrdinalIgnoreCase) >= 0;
+                case EMediaType.Unknow: return (mo) => mo["MediaType"]?.ToString().IndexOf("Unknow", StringComparison.OrdinalIgnoreCase) >= 0;
+                case EMediaType.FixedHardDiskMedia: return (mo) => mo["MediaType"]?.ToString().IndexOf("Fixed", StringComparison.OrdinalIgnoreCase) >= 0;
+                case EMediaType.ExternalHardDiskMedia: return (mo) => mo["MediaType"]?.ToString().IndexOf("External", StringComparison.OrdinalIgnoreCase) >= 0;
+                case EMediaType.RemovableMedia: return (mo) => mo["MediaType"]?.ToString().IndexOf("Removable", StringComparison.OrdinalIgnoreCase) >= 0;
                 default: return (mo) => false;
             }
         }

@@ -74,9 +74,9 @@ namespace LORMELIN.Microsoft.XSystem.Management
                 string result = null;
                 foreach (ManagementObject mObject in moSearcher.Get())
                 {
-                    if (Regex.Match(mObject["Tag"].ToString().Trim(), "DRIVE" + index.ToString()).Success || result == null)
+                    if (Regex.Match(mObject["Tag"].ToString().Trim(), "DRIVE" + index.ToString() + "$").Success || result == null)
                     {
-                        result = mObject[SerialNumber].ToString().Trim();
+                        result = mObject[SerialNumber]?.ToString().Trim() ?? "";
                     }
                 }
                 return result;
@@ -109,7 +109,7 @@ namespace LORMELIN.Microsoft.XSystem.Management
                 {
                     if (mObject["Index"].ToString().Trim() == indexStr || result == null)
                     {
-                        result = mObject[SerialNumber].ToString().Trim();
+                        result = mObject[SerialNumber]?.ToString().Trim() ?? "";
                     }
                 }
                 return result;
@@ -128,8 +128,8 @@ namespace LORMELIN.Microsoft.XSystem.Management
         public static List<string> GetDiskDriveSerialNumbersWithIndexSort(EMediaType mediaType = EMediaType.All)
         {
             var moList = GetManagementObjects(EManagementObject.Win32_DiskDrive, mediaType.GetFunc());
-            moList.Sort(new Comparison<ManagementObject>((x, y) => string.Compare(x["Index"].ToString().Trim(), y["Index"].ToString().Trim())));
-            return moList.ToList((mo) => mo[SerialNumber].ToString().Trim());
+            moList.Sort(new Comparison<ManagementObject>((x, y) => Convert.ToUInt32(x["Index"]).CompareTo(Convert.ToUInt32(y["Index"]))));
+            return moList.ToList((mo) => mo[SerialNumber]?.ToString().Trim() ?? "");
         }
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace LORMELIN.Microsoft.XSystem.Management
         /// <returns>升序排列的硬盘驱动器序列号</returns>
         public static List<string> GetDiskDriveSerialNumbersWithSort(EMediaType mediaType = EMediaType.All)
         {
-            var list = GetManagementObjects(EManagementObject.Win32_DiskDrive, mediaType.GetFunc()).ToList((mo) => mo[SerialNumber].ToString().Trim());
+            var list = GetManagementObjects(EManagementObject.Win32_DiskDrive, mediaType.GetFunc()).ToList((mo) => mo[SerialNumber]?.ToString().Trim() ?? "");
             list.Sort();
             return list;
         }
@@ -149,7 +149,7 @@ namespace LORMELIN.Microsoft.XSystem.Management
         /// </summary>  
         /// <param name="mediaType">媒体类型</param>   
         /// <returns>硬盘驱动器的序列号</returns>
-        public static List<string> GetDiskDriveSerialNumbers(EMediaType mediaType = EMediaType.All) => GetManagementObjects(EManagementObject.Win32_DiskDrive, mediaType.GetFunc()).ToList((mo) => mo[SerialNumber].ToString().Trim());
+        public static List<string> GetDiskDriveSerialNumbers(EMediaType mediaType = EMediaType.All) => GetManagementObjects(EManagementObject.Win32_DiskDrive, mediaType.GetFunc()).ToList((mo) => mo[SerialNumber]?.ToString().Trim() ?? "");
 
         #endregion
 
