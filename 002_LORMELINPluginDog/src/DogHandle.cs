@@ -347,14 +347,14 @@ namespace LORMELIN.PluginDog
         {
             try
             {
-                if (oldData.Length != 120 || newData.Length != 120) { return NO; }
+                if (oldData.Length != RWDataMaxLen || newData.Length != RWDataMaxLen) { return NO; }
 
-                var inBuffer = new byte[2 + 120 * 2];
+                var inBuffer = new byte[2 + RWDataMaxLen * 2];
                 inBuffer[0] = dogType;//数据报头： 加密狗类型
                 inBuffer[1] = 0xC2;//数据报头： 操作类型 0xC2：更新加密狗的读写数据第三、四段的数据
 
-                Array.Copy(oldData, 0, inBuffer, 2, 120);
-                Array.Copy(newData, 0, inBuffer, 2 + 120, 120);
+                Array.Copy(oldData, 0, inBuffer, 2, RWDataMaxLen);
+                Array.Copy(newData, 0, inBuffer, 2 + RWDataMaxLen, RWDataMaxLen);
 
                 var outBuffer = new byte[1];
 
@@ -394,13 +394,13 @@ namespace LORMELIN.PluginDog
         {
             try
             {
-                if (data.Length != 120) { return NO; }
+                if (data.Length != RWDataMaxLen) { return NO; }
 
-                var inBuffer = new byte[2 + 120];
+                var inBuffer = new byte[2 + RWDataMaxLen];
                 inBuffer[0] = dogType;//数据报头： 加密狗类型
                 inBuffer[1] = 0xC3;//数据报头： 操作类型 0xC3：检查加密狗的读写数据第三、四段的数据
 
-                Array.Copy(data, 0, inBuffer, 2, 120);
+                Array.Copy(data, 0, inBuffer, 2, RWDataMaxLen);
 
                 var outBuffer = new byte[1];
 
@@ -440,13 +440,13 @@ namespace LORMELIN.PluginDog
         {
             try
             {
-                if (data.Length != 120) { return NO; }
+                if (data.Length != RWDataMaxLen) { return NO; }
 
-                var inBuffer = new byte[2 + 120];
+                var inBuffer = new byte[2 + RWDataMaxLen];
                 inBuffer[0] = dogType;//数据报头： 加密狗类型
                 inBuffer[1] = 0xC4;//数据报头： 操作类型 0xC4：擦除加密狗的读写数据第三、四段的数据
 
-                Array.Copy(data, 0, inBuffer, 2, 120);
+                Array.Copy(data, 0, inBuffer, 2, RWDataMaxLen);
 
                 var outBuffer = new byte[1];
 
@@ -498,7 +498,7 @@ namespace LORMELIN.PluginDog
                 uint outBufferLen = 0;
 
                 var ret = Execute(dog, userPin, inBuffer, outBuffer, ref outBufferLen);
-                if (ret != Sense4Dog.S4_SUCCESS || outBufferLen != 120) { return null; }
+                if (ret != Sense4Dog.S4_SUCCESS || outBufferLen != RWDataMaxLen) { return null; }
 
                 return outBuffer;
             }

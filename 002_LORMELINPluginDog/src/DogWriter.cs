@@ -107,7 +107,7 @@ namespace LORMELIN.PluginDog
         /// <returns></returns>
         public bool ChangeUserPIN()
         {
-            return dog.ChangePin(StringHelper.GetBytes("12345678", EStringType.Default), 8, DogHandle.Create8BytesData("12345678"), 8, Sense4Dog.S4_USER_PIN) == Sense4Dog.S4_SUCCESS;
+            return dog.ChangePin(StringHelper.GetBytes(DogHandle.defaultUserPin, EStringType.Default), 8, DogHandle.Create8BytesData(DogHandle.defaultUserPin), 8, Sense4Dog.S4_USER_PIN) == Sense4Dog.S4_SUCCESS;
         }
 
         /// <summary>
