@@ -69,7 +69,7 @@ namespace LORMELIN.PluginDog
         {
             get
             {
-                return new DateTime((int)date.wYear, (int)date.byMonth, (int)date.byDay);
+                return new DateTime(date.wYear, date.byMonth, date.byDay);
             }
         }
 

@@ -107,8 +107,7 @@ namespace LORMELIN.PluginDog
         /// <returns></returns>
         public static bool FileIDIsValid(string fileID)
         {
-            ushort fileIDU;
-            return FileIDIsValid(fileID,out fileIDU);
+            return FileIDIsValid(fileID, out _);
         }
 
         /// <summary>
@@ -197,8 +196,7 @@ namespace LORMELIN.PluginDog
             try
             {
                 //判断文件id
-                ushort fid;
-                if (!FileIDIsValid(fileID, out fid))
+                if (!FileIDIsValid(fileID))
                 {
                     return false;
                 }

@@ -53,8 +53,7 @@ namespace LORMELIN.PluginDog
             {
                 var userPin = DogHandle.Create8BytesData(DogHandle.defaultUserPin);//根据用户密钥生成PIN码
                 var dh = new DogHandle(this.dog, userPin);
-                var ret = DogData.FromCiphertext(dh.ReadFile(DogHandle.defaultDataFileID));
-                return ret;
+                return DogData.FromCiphertext(dh.ReadFile(DogHandle.defaultDataFileID));
             }
             catch { }
             return null;

@@ -358,7 +358,7 @@ namespace LORMELIN.PluginDog
         {
             byte[] outbuff = new byte[0x100];
             uint bytesReturned = 0;
-            uint ctlCode = (uint)(useHIDMode ? S4_SET_HID_MODE : S4_SET_USB_MODE);
+            uint ctlCode = useHIDMode ? S4_SET_HID_MODE : S4_SET_USB_MODE;
             return Control(ctlCode, null, 0, outbuff, 0x100, ref bytesReturned) == S4_SUCCESS;
         }
 
@@ -430,7 +430,7 @@ namespace LORMELIN.PluginDog
 
             if (status == S4_SUCCESS)
             {
-                efInfo = (EFInfo)StructHelper.BytesToStruct(outbuff, typeof(EFInfo));
+                efInfo = StructHelper.BytesToStruct<EFInfo>(outbuff);
                 return true;
             }
             else
@@ -448,7 +448,7 @@ namespace LORMELIN.PluginDog
 
             if (status == S4_SUCCESS)
             {
-                date = (S4_MANUFACTURE_DATE)StructHelper.BytesToStruct(outbuff, typeof(S4_MANUFACTURE_DATE));
+                date = StructHelper.BytesToStruct<S4_MANUFACTURE_DATE>(outbuff);
                 return true;
             }
             else
@@ -466,7 +466,7 @@ namespace LORMELIN.PluginDog
 
             if (status == S4_SUCCESS)
             {
-                currentTime = (tm)StructHelper.BytesToStruct(outbuff, typeof(tm));
+                currentTime = StructHelper.BytesToStruct<tm>(outbuff);
                 return true;
             }
             else

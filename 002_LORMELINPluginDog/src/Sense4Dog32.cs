@@ -143,9 +143,7 @@ namespace LORMELIN.PluginDog
 
             foreach(SENSE4_CONTEXT sense4Context in list)
             {
-                Sense4Dog32 dog = new Sense4Dog32(sense4Context);
-
-                dogList.Add(dog);
+                dogList.Add(new Sense4Dog32(sense4Context));
             }
 
             return dogList.ToArray();
@@ -160,7 +158,7 @@ namespace LORMELIN.PluginDog
         {
             S4OPENINFO s4OpenInfo = new S4OPENINFO();
             s4OpenInfo.dwS4OpenInfoSize = sizeof(uint) * 2;
-            s4OpenInfo.dwShareMode = (uint)(shardMode ? Sense4Dog.S4_SHARE_MODE : Sense4Dog.S4_EXCLUSIZE_MODE);
+            s4OpenInfo.dwShareMode = shardMode ? Sense4Dog.S4_SHARE_MODE : Sense4Dog.S4_EXCLUSIZE_MODE;
 
             return S4OpenEx(ref sense4Context, ref s4OpenInfo);
         }
