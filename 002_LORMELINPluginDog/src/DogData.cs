@@ -143,11 +143,11 @@ namespace LORMELIN.PluginDog
         /// <summary>
         /// 签名
         /// </summary>
-        /// <param name="dogRSAPirvateKey"></param>
-        public void Signature(string dogRSAPirvateKey)
+        /// <param name="dogRSAPrivateKey"></param>
+        public void Signature(string dogRSAPrivateKey)
         {
             var text = data + netRSAPrivateKey + dogRSAPublicKey + otherinfo;
-            dogSignature = RSAHelper.SignatureFormatter(dogRSAPirvateKey, MD5Helper.GetBase64(text));
+            dogSignature = RSAHelper.SignatureFormatter(dogRSAPrivateKey, MD5Helper.GetBase64(text));
         }
 
         /// <summary>

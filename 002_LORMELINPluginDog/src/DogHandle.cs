@@ -300,22 +300,22 @@ namespace LORMELIN.PluginDog
         /// <returns></returns>
         private static byte[] GetBytes(string value, int minLen, bool autoFillWhenLess, byte fillByte)
         {
-            var olds = Encoding.UTF8.GetBytes(value);
-            byte[] oldd;
-            if (olds.Length < minLen & autoFillWhenLess)
+            var bytes = Encoding.UTF8.GetBytes(value);
+            byte[] ret;
+            if (bytes.Length < minLen & autoFillWhenLess)
             {
-                oldd = new byte[minLen];
-                olds.CopyTo(oldd, 0);
-                for (int i = olds.Length; i < minLen; i++)
+                ret = new byte[minLen];
+                bytes.CopyTo(ret, 0);
+                for (int i = bytes.Length; i < minLen; i++)
                 {
-                    oldd[i] = fillByte;
+                    ret[i] = fillByte;
                 }
             }
             else
             {
-                oldd = olds;
+                ret = bytes;
             }
-            return oldd;
+            return ret;
         }
         #endregion
 

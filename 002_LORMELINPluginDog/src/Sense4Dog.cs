@@ -106,7 +106,7 @@ namespace LORMELIN.PluginDog
         }
 
         public abstract uint Open();
-        public abstract uint OpenEx(bool shardMode);
+        public abstract uint OpenEx(bool shareMode);
         public abstract uint Close();
         public abstract uint Control(uint ctlCode, byte[] inBuff, uint inBuffLen, byte[] outBuff, uint outBuffLen, ref uint BytesReturned);
         public abstract uint CreateDir(string DirID, uint DirSize, uint Flags);

@@ -154,11 +154,11 @@ namespace LORMELIN.PluginDog
             return S4Open(ref sense4Context);
         }
 
-        public override uint OpenEx(bool shardMode)
+        public override uint OpenEx(bool shareMode)
         {
             S4OPENINFO s4OpenInfo = new S4OPENINFO();
             s4OpenInfo.dwS4OpenInfoSize = sizeof(uint) * 2;
-            s4OpenInfo.dwShareMode = shardMode ? Sense4Dog.S4_SHARE_MODE : Sense4Dog.S4_EXCLUSIZE_MODE;
+            s4OpenInfo.dwShareMode = shareMode ? Sense4Dog.S4_SHARE_MODE : Sense4Dog.S4_EXCLUSIZE_MODE;
 
             return S4OpenEx(ref sense4Context, ref s4OpenInfo);
         }

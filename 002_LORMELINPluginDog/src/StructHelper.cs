@@ -35,14 +35,14 @@ namespace LORMELIN.PluginDog
         /// </summary>
         /// <param name="bytes"></param>
         /// <returns></returns>
-        public static object BytesToStruct(byte[] bytes, Type strcutType)
+        public static object BytesToStruct(byte[] bytes, Type structType)
         {
-            int size = Marshal.SizeOf(strcutType);
+            int size = Marshal.SizeOf(structType);
             IntPtr buffer = Marshal.AllocHGlobal(size);
             try
             {
                 Marshal.Copy(bytes, 0, buffer, size);
-                return Marshal.PtrToStructure(buffer, strcutType);
+                return Marshal.PtrToStructure(buffer, structType);
             }
             finally
             {
